@@ -44,6 +44,7 @@ namespace SCRConversionTool
         private Button button2;
         private Label label1;
         private Button button1;
+        private Button button3;
 
         public Form1()
         {
@@ -634,9 +635,9 @@ namespace SCRConversionTool
                                                           (byteScreenInfo[parsePoint + 13] << 8));
                                 eachData.Height = (ushort)((byteScreenInfo[parsePoint + 14]) +
                                                            (byteScreenInfo[parsePoint + 15] << 8));
-                                // Row and column indexes are taken from the in-port position.
-                                eachData.RowIndexInScreen = (int)(eachData.YInPort);
-                                eachData.ColIndexInScreen = (int)(eachData.XInPort);
+                                // Row and column indexes are the cell's place in the grid.
+                                eachData.RowIndexInScreen = m;
+                                eachData.ColIndexInScreen = i;
                                 parsePoint += 16;
                             }
                         }
@@ -2141,6 +2142,7 @@ namespace SCRConversionTool
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.label1 = new System.Windows.Forms.Label();
             this.button1 = new System.Windows.Forms.Button();
+            this.button3 = new System.Windows.Forms.Button();
             this.button2 = new System.Windows.Forms.Button();
             this.textBox_fileName = new System.Windows.Forms.TextBox();
             this.groupBox1.SuspendLayout();
@@ -2151,6 +2153,7 @@ namespace SCRConversionTool
             this.groupBox1.BackColor = System.Drawing.Color.AliceBlue;
             this.groupBox1.Controls.Add(this.label1);
             this.groupBox1.Controls.Add(this.button1);
+            this.groupBox1.Controls.Add(this.button3);
             this.groupBox1.Controls.Add(this.button2);
             this.groupBox1.Controls.Add(this.textBox_fileName);
             this.groupBox1.Location = new System.Drawing.Point(21, 20);
@@ -2177,6 +2180,16 @@ namespace SCRConversionTool
             this.button1.Text = "OK";
             this.button1.UseVisualStyleBackColor = true;
             this.button1.Click += new System.EventHandler(this.button1_Click);
+            // 
+            // button3
+            // 
+            this.button3.Location = new System.Drawing.Point(287, 60);
+            this.button3.Name = "button3";
+            this.button3.Size = new System.Drawing.Size(75, 23);
+            this.button3.TabIndex = 7;
+            this.button3.Text = "转换";
+            this.button3.UseVisualStyleBackColor = true;
+            this.button3.Click += new System.EventHandler(this.button3_Click);
             // 
             // button2
             // 

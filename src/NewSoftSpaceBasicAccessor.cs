@@ -299,6 +299,8 @@ namespace SCRConversionTool
                 byte[] oridata = file.Data;
                 Byte[] destBytes = new Byte[oridataLength * 2];//目标数据
                 byte[] outProps = new byte[5];
+                int outPropsSize = outProps.Length;
+                LzmaCompress(destBytes, ref sendLen, oridata, oridataLength, outProps, ref outPropsSize, 5, 1 << 20, 3, 0, 2, 32, 1);
                 byte[] compressedData = new byte[sendLen];
                 Array.Copy(destBytes, compressedData, sendLen);
                 //文件索引区信息
@@ -349,6 +351,8 @@ namespace SCRConversionTool
             int sendLen = oridataLength * 2;
             Byte[] destBytes = new Byte[oridataLength * 2];//目标数据
             byte[] outProps = new byte[5];
+            int outPropsSize = outProps.Length;
+            LzmaCompress(destBytes, ref sendLen, jsonbyte, oridataLength, outProps, ref outPropsSize, 5, 1 << 20, 3, 0, 2, 32, 1);
             byte[] compressedData = new byte[sendLen];
             Array.Copy(destBytes, compressedData, sendLen);
             _fileInfoCompressDataArea.AddRange(compressedData);
