@@ -33,16 +33,28 @@ namespace Nova.LCT.GigabitSystem.Common
             get { return _scrAdjustParams; }
             set { _scrAdjustParams = value; }
         }
-        public abstract int ScannerCount { get; }
-        public abstract ScanBoardRegionInfo this[int index] { get; }
+
+        /// <summary>
+        /// The boards, or the cells of the grid, in list order.
+        /// </summary>
+        protected abstract List<ScanBoardRegionInfo> ScanBoards { get; }
+
+        public int ScannerCount
+        {
+            get { return ScanBoards.Count; }
+        }
+
+        public ScanBoardRegionInfo this[int index]
+        {
+            get { return ScanBoards[index]; }
+        }
 
         /// <summary>
         /// The boards in list order, leaving out empty grid cells.
         /// </summary>
         private IEnumerable<ScanBoardRegionInfo> Boards()
         {
-            return Enumerable.Range(0, ScannerCount).Select(i => this[i])
-                .Where(board => !CustomTransform.IsDefaultScanRegion(board));
+            return ScanBoards.Where(board => !CustomTransform.IsDefaultScanRegion(board));
         }
 
         public void GetScreenSenderAddrInfo(out List<ScreenSenderAddrInfo> senderList)
@@ -117,14 +129,9 @@ namespace Nova.LCT.GigabitSystem.Common
         public ushort PixelRowsInScanBd { get; set; }
         public List<PortScanBoardInfo> PortScanBdInfoList { get; set; }
 
-        public override int ScannerCount
+        protected override List<ScanBoardRegionInfo> ScanBoards
         {
-            get { return ScanBdCols * ScanBdRows; }
-        }
-
-        public override ScanBoardRegionInfo this[int index]
-        {
-            get { return ConverSimpleScreenToStandardScreen()[index]; }
+            get { return ConverSimpleScreenToStandardScreen().ScannerRegionList; }
         }
 
         public PortScanBoardInfo GetPortScanBoardInfo(int index)
@@ -220,14 +227,9 @@ namespace Nova.LCT.GigabitSystem.Common
             get { return _scannerRegionList; }
         }
 
-        public override int ScannerCount
+        protected override List<ScanBoardRegionInfo> ScanBoards
         {
-            get { return ScanBoardCols * ScanBoardRows; }
-        }
-
-        public override ScanBoardRegionInfo this[int index]
-        {
-            get { return _scannerRegionList[index]; }
+            get { return _scannerRegionList; }
         }
 
         public ScanBoardRegionInfo this[int col, int row]
@@ -268,14 +270,9 @@ namespace Nova.LCT.GigabitSystem.Common
             get { return _scanBoardRegionInfoList; }
         }
 
-        public override int ScannerCount
+        protected override List<ScanBoardRegionInfo> ScanBoards
         {
-            get { return _scanBoardRegionInfoList.Count; }
-        }
-
-        public override ScanBoardRegionInfo this[int index]
-        {
-            get { return _scanBoardRegionInfoList[index]; }
+            get { return _scanBoardRegionInfoList; }
         }
 
         /// <summary>
