@@ -233,6 +233,10 @@ namespace SCRConversionTool
                 #endregion
                 #region 校正部分数据
                 int adjustParamsLen = (byteFileHeaderInfo[15] << 8) + byteFileHeaderInfo[14];
+                if (byteInfo.Length < FileHeaderInfoLen + dviDataLen + screenDataLen + adjustParamsLen)
+                {
+                    return false;
+                }
                 if (adjustParamsLen != 0)
                 {
                     var byteAdjustInfo = new byte[adjustParamsLen];
@@ -291,13 +295,13 @@ namespace SCRConversionTool
             {
                 for (int i = 0; i < screenNum; i++)
                 {
-                    screenInfo[i].ScrAdjustParams.ScreenXZoomType = GetZoomType(byteAdjustInfo[startPoint + i]);
-                    screenInfo[i].ScrAdjustParams.ScreenXScale = byteAdjustInfo[startPoint + i + 1];
-                    screenInfo[i].ScrAdjustParams.ScreenYZoomType = GetZoomType(byteAdjustInfo[startPoint + i + 2]);
-                    screenInfo[i].ScrAdjustParams.ScreenYScale = byteAdjustInfo[startPoint + i + 3];
-                    screenInfo[i].ScrAdjustParams.VirtualMap = byteAdjustInfo[startPoint + i + 4];
-                    screenInfo[i].ScrAdjustParams.ScreenName = Encoding.Unicode.GetString(byteAdjustInfo, startPoint + i + 5, 20).TrimEnd('\0');
-                    screenInfo[i].ScrAdjustParams.ThreeD = byteAdjustInfo[startPoint + i + 25];
+                    screenInfo[i].ScrAdjustParams.ScreenXZoomType = GetZoomType(byteAdjustInfo[startPoint]);
+                    screenInfo[i].ScrAdjustParams.ScreenXScale = byteAdjustInfo[startPoint + 1];
+                    screenInfo[i].ScrAdjustParams.ScreenYZoomType = GetZoomType(byteAdjustInfo[startPoint + 2]);
+                    screenInfo[i].ScrAdjustParams.ScreenYScale = byteAdjustInfo[startPoint + 3];
+                    screenInfo[i].ScrAdjustParams.VirtualMap = byteAdjustInfo[startPoint + 4];
+                    screenInfo[i].ScrAdjustParams.ScreenName = Encoding.Unicode.GetString(byteAdjustInfo, startPoint + 5, 20).TrimEnd('\0');
+                    screenInfo[i].ScrAdjustParams.ThreeD = byteAdjustInfo[startPoint + 25];
                     startPoint += 40;
                 }
             }
@@ -1080,6 +1084,7 @@ namespace SCRConversionTool
                 return;
 
             _oldDisplayList = new List<ILEDDisplayInfo>();
+            textBox_fileName.Text = "";
             tempDviInfo = new GraphicsDVIPortInfo();
             senderModulationInfoList = new List<SenderModulationInfo>();
             // Success here means the header, DVI and screen blocks passed. The modulation block
@@ -1423,10 +1428,10 @@ namespace SCRConversionTool
             //1502屏体坐标调整--illumination  
             {
                 //识别算法中数据无更改。数据在识别中更改，这里判断是否进行了illumination 增益
-                byte Temp = 0;
                 for (int i = 0; i < _oldDisplayList.Count; i++)
                 {
                     bool temp = false;
+                    byte Temp = 0;
                     var simpleScreenInfo = _oldDisplayList[i];
                     // Bit value 16 marks a non-Dot X zoom and 64 a non-Dot Y zoom, and 5 is added
                     // when either is set. Example: X only gives 21 (0x15), and both give 85
@@ -1915,10 +1920,10 @@ namespace SCRConversionTool
             //调整屏体坐标调整--illumination
             {
                 //识别算法中数据无更改。数据在识别中更改，这里判断是否进行了illumination 增益
-                byte Temp = 0;
                 for (int i = 0; i < _oldDisplayList.Count; i++)
                 {
                     bool temp = false;
+                    byte Temp = 0;
                     var simpleScreenInfo = _oldDisplayList[i];
                     // Bit value 16 marks a non-Dot X zoom and 64 a non-Dot Y zoom, and 5 is added
                     // when either is set.

@@ -501,6 +501,7 @@ namespace SCRConversionTool
             copyobj.YPos = this.YPos;
             copyobj.Width = this.Width;
             copyobj.Height = this.Height;
+            copyobj.GroupID = this.GroupID;
             copyobj.RowIndexInScreen = this.RowIndexInScreen;
             copyobj.ColIndexInScreen = this.ColIndexInScreen;
             return true;

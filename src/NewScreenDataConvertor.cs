@@ -427,9 +427,7 @@ namespace SCRConversionTool
                         ScanBoardRegionInfo scan = standard[col, row];
                         scan.SenderIndex = (byte)device.DevID;
                         scan.PortIndex = (byte)device.NetPort;
-                        // Only the low byte of ConnectID survives this double cast. For example,
-                        // 300 becomes 44.
-                        scan.ConnectIndex = (ushort)(byte)device.ConnectID;
+                        scan.ConnectIndex = (ushort)device.ConnectID;
                         scan.X = (ushort)device.XPos;
                         scan.Y = (ushort)device.YPos;
                         scan.Width = (ushort)device.Width;

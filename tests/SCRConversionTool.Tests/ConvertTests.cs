@@ -78,6 +78,23 @@ namespace SCRConversionTool.Tests
         }
 
         [Fact]
+        public void OkScalesEachScreenByItsOwnZoom()
+        {
+            var bin = TempBin();
+            using (var form = Ui.Start())
+            {
+                Ui.Click(form, "button2", LoadTests.ThreeScreens().Save());
+                Assert.Equal(new[] { "OK！" }, Ui.Click(form, "button1", bin));
+            }
+
+            var scale = BinRecord.Of(TGProtocolParser.SetScaleInfo("", 0, 0, SystemAddress.SCANBOARD_BROADCAST_ADDRESS, 0, "", false, 0, null, null), 10);
+            var scales = BinRecord.Read(File.ReadAllBytes(bin)).Where(r => r.DeviceType == scale.DeviceType && r.Address == scale.Address)
+                .Select(r => string.Format("{0}/{1}: {2}", r.Sender, r.Port, r.Data[0])).ToArray();
+            // X zoom only, no zoom, then Y zoom only.
+            Assert.Equal(new[] { "0/0: 21", "0/1: 21", "1/0: 0", "2/3: 69" }, scales);
+        }
+
+        [Fact]
         public void OkWithNothingLoadedAsksForAFile()
         {
             using (var form = Ui.Start())

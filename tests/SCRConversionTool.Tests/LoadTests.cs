@@ -22,10 +22,14 @@ namespace SCRConversionTool.Tests
                 .Adjust(ZoomType.Dot, 1, ZoomType.Open, 4, 0, "Right", 0);
         }
 
-        [Fact]
-        public void BrowseLoadsSimpleStandardAndIrregularScreens()
+        [Theory]
+        [InlineData(1002)]
+        [InlineData(1001)]
+        public void BrowseLoadsSimpleStandardAndIrregularScreens(int adjustVersion)
         {
-            var path = ThreeScreens().Save();
+            var scr = ThreeScreens();
+            scr.AdjustVersion = adjustVersion;
+            var path = scr.Save();
             using (var form = Ui.Start())
             {
                 Assert.Equal(new[] { "load Success！" }, Ui.Click(form, "button2", path));
@@ -63,9 +67,12 @@ namespace SCRConversionTool.Tests
             withSenders.Modulation = modulation;
             using (var form = Ui.Start())
             {
+                Assert.Equal(new[] { "load Success！" }, Ui.Click(form, "button2", ThreeScreens().Save()));
                 Assert.Equal(new[] { "Load failure！" }, Ui.Click(form, "button2", brokenPath));
                 Assert.Equal(new[] { "Load failure!" }, Ui.Click(form, "button2", withSenders.Save()));
+                // Neither refused file, nor the one loaded before them, is left to convert.
                 Assert.Equal("", Ui.Field<TextBox>(form, "textBox_fileName").Text);
+                Assert.Equal(new[] { "Please load the correct .scr file." }, Ui.Click(form, "button1"));
 
                 // The dialog only offers files that exist; one that is gone by the time it is read fails too.
                 var screens = new List<ILEDDisplayInfo>();
@@ -89,6 +96,8 @@ namespace SCRConversionTool.Tests
                 { "undefined screen type", file => { file[ScrFile.ScreenStart + 9 + 12] = 9; return ScrFile.SealScreen(file); } },
                 // The last record, the irregular one, then claims three boards but holds two.
                 { "record shorter than its boards", file => { file[ScrFile.ScreenStart + BitConverter.ToInt32(file, 10) - 36]++; return ScrFile.SealScreen(file); } },
+                // The header checksum ends with the screen block, so it holds for a cut adjustment block.
+                { "adjustment block past the end", file => file.Take(file.Length - 1).ToArray() },
             }.Select(broken => new object[] { broken.Key, broken.Value });
         }
 

@@ -87,6 +87,7 @@ namespace SCRConversionTool.Tests
         private readonly List<byte[]> _screens = new List<byte[]>();
         private readonly List<byte[]> _adjustEntries = new List<byte[]>();
         public byte[] Modulation = new byte[0];
+        public int AdjustVersion = 1002;
 
         public static SimpleLEDDisplayInfo.PortScanBoardInfo Port(ScanBoardConnectType type, byte port, int begCol, int begRow, int endCol, int endRow)
         {
@@ -174,7 +175,7 @@ namespace SCRConversionTool.Tests
             var adjust = new List<byte>();
             if (_adjustEntries.Count > 0)
             {
-                adjust.AddRange(Le(1002, 2).Concat(new byte[130]).Concat(new[] { (byte)_adjustEntries.Count }));
+                adjust.AddRange(Le(AdjustVersion, 2).Concat(new byte[130]).Concat(new[] { (byte)_adjustEntries.Count }));
                 adjust.AddRange(_adjustEntries.SelectMany(entry => entry));
             }
             var header = new byte[DviStart];
