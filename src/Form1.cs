@@ -21,8 +21,7 @@ namespace SCRConversionTool
     public class Form1 : Form
     {
         /// <summary>
-        /// This is the length of the fixed .scr header. The literal 54 in ArrayToDviScreenInfo must
-        /// match it.
+        /// This is the length of the fixed .scr header.
         /// </summary>
         public static int FileHeaderInfoLen = 54;
         public static string FileFlag = "DSCI";
@@ -248,9 +247,7 @@ namespace SCRConversionTool
 
             #endregion
             #region 复合方式数据
-                // The literal 54 here is FileHeaderInfoLen. If the two differ, the modulation
-                // block is looked for at the wrong offset.
-                modulationInfoStarPoint = screenDataLen + 54 + dviDataLen + adjustParamsLen;
+                modulationInfoStarPoint = screenDataLen + FileHeaderInfoLen + dviDataLen + adjustParamsLen;
                 // The modulation block is parsed only when at least 12 bytes remain from its
                 // start, and its parser itself needs 11. The load still returns true when this
                 // block is rejected.
