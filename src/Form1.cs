@@ -133,7 +133,7 @@ namespace SCRConversionTool
             // blocks until the dialog closes.
             if (!InvokeRequired)
             {
-                return CustomMessageBox.ShowCustomMessageBox(parent, sMsg, sTitle, Button, (MessageBoxIconType)messageType);
+                return CustomMessageBox.ShowCustomMessageBox(parent, sMsg, sTitle, Button, messageType);
             }
             ShowCustomMessageDele showCustom = ShowCustomMessage;
             return (DialogResult)Invoke(showCustom, parent, sMsg, sTitle, Button, messageType);
@@ -241,7 +241,7 @@ namespace SCRConversionTool
                     var byteAdjustInfo = new byte[adjustParamsLen];
                     Array.Copy(byteInfo, FileHeaderInfoLen + dviDataLen + screenDataLen, byteAdjustInfo, 0, adjustParamsLen);
                     // The load still succeeds when the adjustment block is rejected.
-                    isReadSuccess = ArrayToScreenAdjustParams(byteAdjustInfo, ref screenInfo, out adjustParamsVer);
+                    ArrayToScreenAdjustParams(byteAdjustInfo, ref screenInfo, out adjustParamsVer);
                 }
                 #endregion
 
@@ -255,7 +255,7 @@ namespace SCRConversionTool
                 {
                     byte[] ssmInfo = new byte[byteInfo.Length - modulationInfoStarPoint];
                     Array.Copy(byteInfo, modulationInfoStarPoint, ssmInfo, 0, byteInfo.Length - modulationInfoStarPoint);
-                    var isConvertSuccess = ArrayToSenderModulationInfo(ssmInfo, ref modulationInfo, out modulationInfoVersion);
+                    ArrayToSenderModulationInfo(ssmInfo, ref modulationInfo, out modulationInfoVersion);
                 }
             #endregion
             return true;
@@ -360,7 +360,7 @@ namespace SCRConversionTool
                 return false;
             }
             modulationInfoVersion = (ushort)((byteModulationInfo[5] << 8) + byteModulationInfo[4]);
-            ushort crc16 = (ushort)CaculateCRC(byteModulationInfo, 8, byteModulationInfo.Length - 8);
+            ushort crc16 = CaculateCRC(byteModulationInfo, 8, byteModulationInfo.Length - 8);
             ushort temp = (ushort)(byteModulationInfo[7] << 8 | byteModulationInfo[6]);
             if (crc16 != temp)
             {
@@ -517,7 +517,7 @@ namespace SCRConversionTool
                 for (byte i = 0; i < screenCount; i++)
                 {
                     int startPoint = ScreenInfoRelativeAddress.SCREEN_HEADERINFO_SCREENLENINFOADDR + i * 4;
-                    screenListLen += (int)(byteScreenInfo[startPoint] + (byteScreenInfo[startPoint + 1] << 8) + (byteScreenInfo[startPoint + 2] << 16) + (byteScreenInfo[startPoint + 3] << 24));
+                    screenListLen += byteScreenInfo[startPoint] + (byteScreenInfo[startPoint + 1] << 8) + (byteScreenInfo[startPoint + 2] << 16) + (byteScreenInfo[startPoint + 3] << 24);
                 }
                 // The block must be exactly header, table and records, so extra or missing bytes
                 // reject all of it. Example: screens of 50 and 70 bytes need SCREENLENINFOADDR + 8
@@ -539,7 +539,7 @@ namespace SCRConversionTool
                 for (byte j = 0; j < screenCount; j++)
                 {
                     int lengthStart = ScreenInfoRelativeAddress.SCREEN_HEADERINFO_SCREENLENINFOADDR + 4 * j;
-                    int length = (int)(byteScreenInfo[lengthStart] + (byteScreenInfo[lengthStart + 1] << 8) + (byteScreenInfo[lengthStart + 2] << 16) + (byteScreenInfo[lengthStart + 3] << 24));
+                    int length = byteScreenInfo[lengthStart] + (byteScreenInfo[lengthStart + 1] << 8) + (byteScreenInfo[lengthStart + 2] << 16) + (byteScreenInfo[lengthStart + 3] << 24);
                     // An undefined type byte stops parsing and returns false.
                     if (!Enum.IsDefined(typeof(LEDDisplyType), (int)(byteScreenInfo[startPointLed])))
                     {
@@ -573,7 +573,7 @@ namespace SCRConversionTool
                             {
                                 var scanBoardinfo = new SimpleLEDDisplayInfo.PortScanBoardInfo();
                                 scanBoardinfo.ConnectType = (ScanBoardConnectType)byteScreenInfo[scanBoardPointStart];
-                                scanBoardinfo.PortIndex = (byte)(byteScreenInfo[scanBoardPointStart + 1]);
+                                scanBoardinfo.PortIndex = byteScreenInfo[scanBoardPointStart + 1];
                                 scanBoardinfo.ScanBdBegColNo =
                                     (ushort)
                                         ((byteScreenInfo[scanBoardPointStart + 2]) +
@@ -1140,8 +1140,8 @@ namespace SCRConversionTool
             // The calculator is given a fixed 1920x1080 source on one DVI port. The DVI info read
             // from the file is not used here.
             _graphicsDviInf = new GraphicsDVIPortInfo();
-            _graphicsDviInf.GraphicsWidth = (ushort)1920;
-            _graphicsDviInf.GraphicsHeight = (ushort)1080;
+            _graphicsDviInf.GraphicsWidth = 1920;
+            _graphicsDviInf.GraphicsHeight = 1080;
             _graphicsDviInf.DviPortCols = 1;
             _graphicsDviInf.DviPortRows = 1;
 
@@ -1368,7 +1368,6 @@ namespace SCRConversionTool
 
                 // The port-enable record carries a single zero byte.
                 var portEanble = new byte[1];
-                portEanble[0] = 0;
                 packageRequestWriteData = TGProtocolParser.SetPortEnable(_selectedPortName,
                     portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,
                     "SetMasterOrSlave", false, portRegionList2[i].PortIndex, portEanble, null, null);
@@ -1644,8 +1643,8 @@ namespace SCRConversionTool
                 SendRequestWritePack(packageRequestWriteData, 10);
             }
             _graphicsDviInf = new GraphicsDVIPortInfo();
-            _graphicsDviInf.GraphicsWidth = (ushort)1920;
-            _graphicsDviInf.GraphicsHeight = (ushort)1080;
+            _graphicsDviInf.GraphicsWidth = 1920;
+            _graphicsDviInf.GraphicsHeight = 1080;
             _graphicsDviInf.DviPortCols = 1;
             _graphicsDviInf.DviPortRows = 1;
             //计算DVI、端口、单板
@@ -1864,7 +1863,6 @@ namespace SCRConversionTool
                 SendRequestWritePack(packageRequestWriteData, 10);
 
                 var portEanble = new byte[1];
-                portEanble[0] = 0;
                 packageRequestWriteData = TGProtocolParser.SetPortEnable(_selectedPortName,
                     portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,
                     "SetMasterOrSlave", false, portRegionList2[i].PortIndex, portEanble, null, null);
@@ -2064,7 +2062,7 @@ namespace SCRConversionTool
             }
             // The checksum covers byte 8 onward, so it includes the data length and sender count.
             // It has to be computed after every slot is filled.
-            var crc16 = (ushort)CaculateCRC(bytemodulationInfo, 8, bytemodulationInfo.Length - 8);
+            var crc16 = CaculateCRC(bytemodulationInfo, 8, bytemodulationInfo.Length - 8);
             bytemodulationInfo[6] = (byte)(crc16);
             bytemodulationInfo[7] = (byte)(crc16 >> 8);
             #endregion
@@ -2123,8 +2121,7 @@ namespace SCRConversionTool
             for (int i = 0; i < ledDisplayList.Count; i++)
             {
                 ledDisplayList[i].GetFirstScanBoardInList(out firstSb);
-                PackageRequestWriteData package = saver.BeginWriteSoftSpaceData(firstSb.SenderIndex);
-                PackageRequestWriteDataArrayToWriteSoftSpace[i] = package;
+                PackageRequestWriteDataArrayToWriteSoftSpace[i] = saver.BeginWriteSoftSpaceData(firstSb.SenderIndex);
             }
             return PackageRequestWriteDataArrayToWriteSoftSpace;
         }

@@ -73,8 +73,6 @@ namespace SCRConversionTool
                     if (dviRegion.IntersectsWith(screenRegion))
                     {
                         intersectRegion = Rectangle.Intersect(dviRegion, screenRegion);
-                        // This index is never read.
-                        int i = dviRegionList.Count;
                         SenderDVIRegionInfo sendDviInf = new SenderDVIRegionInfo();
                         sendDviInf.SenderIndex = simplyLedInf.SenderIndex;
                         // Offsets are relative to the cell's own origin, not to the graphics

@@ -129,7 +129,6 @@ namespace SCRConversionTool
             // it runs into the file data copied next.
             Array.Copy(_fileInfoCompressDataArea.ToArray(), 0, sendbuf, 1024, _fileInfoCompressDataArea.Count);
             Array.Copy(_fileCompressDataArea.ToArray(), 0, sendbuf, 8192, _fileCompressDataArea.Count);
-            WriteFileParams param = new WriteFileParams(sendbuf);
             {
                 // The 32-bit address goes out as two 16-bit halves: 0x05000000 gives addrH 0x0500
                 // and addrL 0x0000.
@@ -138,7 +137,7 @@ namespace SCRConversionTool
                     return new PackageRequestWriteData("",ComputerAddr, 
                         SenderIndex, (byte)0x00,(byte)0x00,(ushort)0,addrH, 
                         addrL, 0x00, CommandTimeOut.SENDER_SAVEPARAMS_TIMEOUT, "",
-                        false, param.Data, param.Data.Length, null, null);
+                        false, sendbuf, sendbuf.Length, null, null);
             }            
         }
         #endregion 发送数据
@@ -257,8 +256,7 @@ namespace SCRConversionTool
         //数据校验
         private bool DataCheck(byte[] data, ushort checkSum)
         {
-            UInt16 calc_u16chksum = 0;
-            calc_u16chksum = Calc_CheckSum(data);
+            UInt16 calc_u16chksum = Calc_CheckSum(data);
             // This holds only when the data sums to checkSum under the same seeded 16-bit sum.
             if (calc_u16chksum == checkSum)
                 return true;
@@ -386,23 +384,23 @@ namespace SCRConversionTool
             _spaceHeader[8] = (byte)u16_noCompress;
             _spaceHeader[9] = (byte)(u16_noCompress >> 8);
 
-            UInt16 u16_noCompressChecksum = (ushort)Calc_CheckSum(_nonCompressDataArea.ToArray());//Checksum of space non-compressed content
+            UInt16 u16_noCompressChecksum = Calc_CheckSum(_nonCompressDataArea.ToArray());//Checksum of space non-compressed content
             _spaceHeader[10] = (byte)u16_noCompressChecksum;
             _spaceHeader[11] = (byte)(u16_noCompressChecksum >> 8);
 
-            int u32_infoCompressNum = (int)_fileInfoCompressDataArea.Count;//Length of file compression information 
+            int u32_infoCompressNum = _fileInfoCompressDataArea.Count;//Length of file compression information 
             _spaceHeader[12] = (byte)u32_infoCompressNum;
             _spaceHeader[13] = (byte)(u32_infoCompressNum >> 8);
             _spaceHeader[14] = (byte)(u32_infoCompressNum >> 16);
             _spaceHeader[15] = (byte)(u32_infoCompressNum >> 24);
 
-            int u32_infoNum = (int)_fileInfoOriginalLength;//Length of file original information
+            int u32_infoNum = _fileInfoOriginalLength;//Length of file original information
             _spaceHeader[16] = (byte)u32_infoNum;
             _spaceHeader[17] = (byte)(u32_infoNum >> 8);
             _spaceHeader[18] = (byte)(u32_infoNum >> 16);
             _spaceHeader[19] = (byte)(u32_infoNum >> 24);
 
-            UInt16 u16_infoCompressChecksum = (UInt16)Calc_CheckSum(_fileInfoCompressDataArea.ToArray());//Checksum of file compression information
+            UInt16 u16_infoCompressChecksum = Calc_CheckSum(_fileInfoCompressDataArea.ToArray());//Checksum of file compression information
             _spaceHeader[20] = (byte)u16_infoCompressChecksum;
             _spaceHeader[21] = (byte)(u16_infoCompressChecksum >> 8);
 
