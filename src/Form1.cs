@@ -34,7 +34,7 @@ namespace SCRConversionTool
         private List<ILEDDisplayInfo> _oldDisplayList = new List<ILEDDisplayInfo>();
         private GraphicsDVIPortInfo _graphicsDviInf;
         private HardwareDistributionCaculator _ledDisplayCaculator;
-        private GraphicsDVIPortInfo tempDviInfo;
+        private GraphicsDVIPortInfo _loadedDviInfo;
         private List<SenderModulationInfo> senderModulationInfoList;
 
         private IContainer components;
@@ -206,8 +206,8 @@ namespace SCRConversionTool
                 // blocks are outside it. Example: dviDataLen 10 and screenDataLen 100 sum bytes 6
                 // to 163, a count of 158.
                 ushort crcFile = CaculateCRC(byteInfo, 6, FileHeaderInfoLen + dviDataLen + screenDataLen - 6);
-                ushort crcFileFromDvi = (ushort)((byteInfo[5] << 8) + byteInfo[4]);
-                if (crcFile != crcFileFromDvi)
+                ushort storedCrc = (ushort)((byteInfo[5] << 8) + byteInfo[4]);
+                if (crcFile != storedCrc)
                 {
                     return false;
                 }
@@ -253,9 +253,9 @@ namespace SCRConversionTool
                 // block is rejected.
                 if (modulationInfoStarPoint + 11 < byteInfo.Length)
                 {
-                    byte[] ssmInfo = new byte[byteInfo.Length - modulationInfoStarPoint];
-                    Array.Copy(byteInfo, modulationInfoStarPoint, ssmInfo, 0, byteInfo.Length - modulationInfoStarPoint);
-                    ArrayToSenderModulationInfo(ssmInfo, ref modulationInfo, out modulationInfoVersion);
+                    byte[] byteModulationInfo = new byte[byteInfo.Length - modulationInfoStarPoint];
+                    Array.Copy(byteInfo, modulationInfoStarPoint, byteModulationInfo, 0, byteInfo.Length - modulationInfoStarPoint);
+                    ArrayToSenderModulationInfo(byteModulationInfo, ref modulationInfo, out modulationInfoVersion);
                 }
             #endregion
             return true;
@@ -361,8 +361,8 @@ namespace SCRConversionTool
             }
             modulationInfoVersion = (ushort)((byteModulationInfo[5] << 8) + byteModulationInfo[4]);
             ushort crc16 = CaculateCRC(byteModulationInfo, 8, byteModulationInfo.Length - 8);
-            ushort temp = (ushort)(byteModulationInfo[7] << 8 | byteModulationInfo[6]);
-            if (crc16 != temp)
+            ushort storedCrc = (ushort)(byteModulationInfo[7] << 8 | byteModulationInfo[6]);
+            if (crc16 != storedCrc)
             {
                 OutPutDebugInfo("校验码错误");
                 return false;
@@ -462,8 +462,8 @@ namespace SCRConversionTool
             // DVI block layout: bytes 0-1 version, 2-3 checksum over byte 4 to the end, 4 port
             // columns, 5 port rows, 6-7 width, 8-9 height, all little-endian.
             ushort crcFile = CaculateCRC(byteDviInfo, 4, byteDviInfo.Length - 4);
-            ushort crcFileFromDvi = (ushort)((byteDviInfo[3] << 8) + byteDviInfo[2]);
-            if (crcFile != crcFileFromDvi)
+            ushort storedCrc = (ushort)((byteDviInfo[3] << 8) + byteDviInfo[2]);
+            if (crcFile != storedCrc)
             {
                 OutPutDebugInfo("校验码错误");
                 return false;
@@ -490,8 +490,8 @@ namespace SCRConversionTool
                 ushort crc16 = CaculateCRC(byteScreenInfo, ScreenInfoRelativeAddress.SCREEN_HEADERINFO_RESERVED, byteScreenInfo.Length - ScreenInfoRelativeAddress.SCREEN_HEADERINFO_RESERVED);
                 // The screen block checksum is stored little-endian at SCREEN_HEADERINFO_CRC. It
                 // covers from SCREEN_HEADERINFO_RESERVED to the end.
-                ushort crcSender = (ushort)(byteScreenInfo[ScreenInfoRelativeAddress.SCREEN_HEADERINFO_CRC] + (byteScreenInfo[ScreenInfoRelativeAddress.SCREEN_HEADERINFO_CRC + 1] << 8));
-                if (crc16 != crcSender)
+                ushort storedCrc = (ushort)(byteScreenInfo[ScreenInfoRelativeAddress.SCREEN_HEADERINFO_CRC] + (byteScreenInfo[ScreenInfoRelativeAddress.SCREEN_HEADERINFO_CRC + 1] << 8));
+                if (crc16 != storedCrc)
                 {
                     OutPutDebugInfo("校验码错误");
                     return false;
@@ -550,26 +550,27 @@ namespace SCRConversionTool
                     {
                         // Enum.Parse with a numeric string also accepts numbers that
                         // VirtualModeType does not define.
-                        var virtualstart = (VirtualModeType)Enum.Parse(typeof(VirtualModeType), (byteScreenInfo[startPointLed + 1]).ToString());
+                        var virtualMode = (VirtualModeType)Enum.Parse(typeof(VirtualModeType), (byteScreenInfo[startPointLed + 1]).ToString());
                         var x = (ushort)((byteScreenInfo[startPointLed + 2]) + (byteScreenInfo[startPointLed + 3] << 8));
                         var y = (ushort)((byteScreenInfo[startPointLed + 4]) + (byteScreenInfo[startPointLed + 5] << 8));
 
-                        var dataFormatType = byteScreenInfo[startPointLed + 6];
-                        var rowsPerArea = byteScreenInfo[startPointLed + 7];
-                        var colsPerArea = byteScreenInfo[startPointLed + 8];
-                        var scannerPerRowNumASingleCard = (ushort)((byteScreenInfo[startPointLed + 9]) + (byteScreenInfo[startPointLed + 10] << 8));
-                        var scannerPerColNumASingleCard = (ushort)((byteScreenInfo[startPointLed + 11]) + (byteScreenInfo[startPointLed + 12] << 8));
-                        var rowNumPerScan = (ushort)((byteScreenInfo[startPointLed + 13]) + (byteScreenInfo[startPointLed + 14] << 8));
-                        var columnNumPerScan = (ushort)((byteScreenInfo[startPointLed + 15]) + (byteScreenInfo[startPointLed + 16] << 8));
+                        var senderIndex = byteScreenInfo[startPointLed + 6];
+                        var portCols = byteScreenInfo[startPointLed + 7];
+                        var portRows = byteScreenInfo[startPointLed + 8];
+                        var scanBdCols = (ushort)((byteScreenInfo[startPointLed + 9]) + (byteScreenInfo[startPointLed + 10] << 8));
+                        var scanBdRows = (ushort)((byteScreenInfo[startPointLed + 11]) + (byteScreenInfo[startPointLed + 12] << 8));
+                        var pixelCols = (ushort)((byteScreenInfo[startPointLed + 13]) + (byteScreenInfo[startPointLed + 14] << 8));
+                        var pixelRows = (ushort)((byteScreenInfo[startPointLed + 15]) + (byteScreenInfo[startPointLed + 16] << 8));
                         List<SimpleLEDDisplayInfo.PortScanBoardInfo> scanboardinfoList = new List<SimpleLEDDisplayInfo.PortScanBoardInfo>();
-                        // Simple record: type, virtual mode, X, Y, data format, rows, columns and
-                        // four 16-bit scan counts, then columns x rows scan-board entries of 10
-                        // bytes each. Columns are the outer loop. Each entry holds connect type,
-                        // port, begin column, begin row, end column and end row.
+                        // Simple record: type, virtual mode, X, Y, sender, port columns, port rows,
+                        // then four 16-bit counts: scan-board columns and rows, and the pixel
+                        // columns and rows of a scan board. Port rows x port columns entries of 10
+                        // bytes follow, rows outer. Each entry holds connect type, port, begin
+                        // column, begin row, end column and end row.
                         var scanBoardPointStart = startPointLed + 17;
-                        for (int firstDirectionIndex = 0; firstDirectionIndex < colsPerArea; firstDirectionIndex++)
+                        for (int firstDirectionIndex = 0; firstDirectionIndex < portRows; firstDirectionIndex++)
                         {
-                            for (int secondDirectionIndex = 0; secondDirectionIndex < rowsPerArea; secondDirectionIndex++)
+                            for (int secondDirectionIndex = 0; secondDirectionIndex < portCols; secondDirectionIndex++)
                             {
                                 var scanBoardinfo = new SimpleLEDDisplayInfo.PortScanBoardInfo();
                                 scanBoardinfo.ConnectType = (ScanBoardConnectType)byteScreenInfo[scanBoardPointStart];
@@ -594,7 +595,7 @@ namespace SCRConversionTool
                                 scanboardinfoList.Add(scanBoardinfo);
                             }
                         }
-                        var displayInfo = new SimpleLEDDisplayInfo(rowNumPerScan, columnNumPerScan, scannerPerRowNumASingleCard, scannerPerColNumASingleCard, rowsPerArea, colsPerArea, dataFormatType, x, y, virtualstart, scanboardinfoList);
+                        var displayInfo = new SimpleLEDDisplayInfo(pixelCols, pixelRows, scanBdCols, scanBdRows, portCols, portRows, senderIndex, x, y, virtualMode, scanboardinfoList);
                         screenInfo.Add(displayInfo);
                     }
                     else if (displayType == LEDDisplyType.Standard)
@@ -752,23 +753,23 @@ namespace SCRConversionTool
             //3.参数长度,字节数
             if (writePack is PackageRequestWriteData)
             {
-                var temp = writePack as PackageRequestWriteData;
+                var dataPack = writePack as PackageRequestWriteData;
                 //5.参数长度
-                para.ParamsData = new byte[temp.DataLength];
+                para.ParamsData = new byte[dataPack.DataLength];
                 //剩余包内容
-                Array.Copy(temp.Data, para.ParamsData, temp.DataLength);
+                Array.Copy(dataPack.Data, para.ParamsData, dataPack.DataLength);
                 return true;
             }
             if (writePack is PackageRequestWriteFile)
             {
-                var temp = writePack as PackageRequestWriteFile;
+                var filePack = writePack as PackageRequestWriteFile;
                 try
                 {
                     CustomTransform.Delay(50, 1);
                     // The whole referenced file becomes the parameter data. FileShare.ReadWrite
                     // lets the file open while another writer holds it. A read error drops the
                     // packet.
-                    using (FileStream fs = new FileStream(temp.FileNameWithPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (FileStream fs = new FileStream(filePack.FileNameWithPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         var fileBytes = new byte[fs.Length];
                         fs.Read(fileBytes, 0, fileBytes.Length);
@@ -807,40 +808,40 @@ namespace SCRConversionTool
                         {
                             bUsingDistributor = senderModulationInfoList[i].IsUseDistributor;
                         }
-                        SenderModulationInfo temp = senderModulationInfoList[i];
-                        for (int j = 0; j < temp.ModulationModeTypeInfoList.Count; j++)
+                        SenderModulationInfo senderModulation = senderModulationInfoList[i];
+                        for (int j = 0; j < senderModulation.ModulationModeTypeInfoList.Count; j++)
                         {
                             // Each port gets 2 bits: 1 for transparent, 2 for 16-bit and 0
                             // otherwise. Ports 0-3 fill the first byte from the low bits, and
                             // ports 4-7 fill the second. Example: modes [EightBit, SixteenBit,
                             // Transparent, EightBit, SixteenBit] give 0x18 and 0x02.
-                            byte temp1 = 0;
+                            byte portMode = 0;
                             if (j < 4)
                             {
-                                if (temp.ModulationModeTypeInfoList[j] == ModulationModeType.Transparent)
+                                if (senderModulation.ModulationModeTypeInfoList[j] == ModulationModeType.Transparent)
                                 {
-                                    temp1 = 1;
+                                    portMode = 1;
                                 }
-                                else if (temp.ModulationModeTypeInfoList[j] == ModulationModeType.SixteenBit)
+                                else if (senderModulation.ModulationModeTypeInfoList[j] == ModulationModeType.SixteenBit)
                                 {
-                                    temp1 = 2;
+                                    portMode = 2;
                                 }
-                                sendData[0] |= (byte)(temp1 << (2 * j));
+                                sendData[0] |= (byte)(portMode << (2 * j));
                             }
                             else
                             {
-                                if (temp.ModulationModeTypeInfoList[j] == ModulationModeType.Transparent)
+                                if (senderModulation.ModulationModeTypeInfoList[j] == ModulationModeType.Transparent)
                                 {
-                                    temp1 = 1;
+                                    portMode = 1;
                                 }
-                                else if (temp.ModulationModeTypeInfoList[j] == ModulationModeType.SixteenBit)
+                                else if (senderModulation.ModulationModeTypeInfoList[j] == ModulationModeType.SixteenBit)
                                 {
-                                    temp1 = 2;
+                                    portMode = 2;
                                 }
-                                sendData[1] |= (byte)(temp1 << (2 * (j - 4)));
+                                sendData[1] |= (byte)(portMode << (2 * (j - 4)));
                             }
                         }
-                        packageRequestWriteData = TGProtocolParser.SetSender_DistributePortSeting(_selectedPortName, temp.SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetSender_DistributePortSeting", false, sendData, null, null);
+                        packageRequestWriteData = TGProtocolParser.SetSender_DistributePortSeting(_selectedPortName, senderModulation.SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetSender_DistributePortSeting", false, sendData, null, null);
                         SendRequestWritePack(packageRequestWriteData, 0);                    
                     }
                 }
@@ -976,22 +977,22 @@ namespace SCRConversionTool
                 var info = senderModulationInfoList[i];
                 if (info.SenderIndex == senderIndex)
                 {
-                    int tempNum = 0;
+                    int logicalPortCount = 0;
                     for (int j = 0; j < info.PortIndex; j++)
                     {
                         if (info.ModulationModeTypeInfoList[j] == ModulationModeType.Transparent)
                         {
-                            tempNum += 8;
+                            logicalPortCount += 8;
                         }
                         else if (info.ModulationModeTypeInfoList[j] == ModulationModeType.SixteenBit)
                         {
-                            tempNum += 4;
+                            logicalPortCount += 4;
                         }
                         else
                         {
-                            tempNum += 1;
+                            logicalPortCount += 1;
                         }
-                        if (tempNum > portIndex)
+                        if (logicalPortCount > portIndex)
                         {
                             newPortIndex = j;
                             break;
@@ -1010,7 +1011,7 @@ namespace SCRConversionTool
         private static int GetSendDataPort(List<SenderModulationInfo> senderModulationInfoList, int senderIndex,
             int portIndex)
         {
-            int tempNum = 0;
+            int logicalPortCount = 0;
             for (int i = 0; i < senderModulationInfoList.Count; i++)
             {
                 var info = senderModulationInfoList[i];
@@ -1024,22 +1025,22 @@ namespace SCRConversionTool
                             {
                                 if (info.ModulationModeTypeInfoList[j] == ModulationModeType.Transparent)
                                 {
-                                    tempNum += 8;
+                                    logicalPortCount += 8;
                                 }
                                 else if (info.ModulationModeTypeInfoList[j] == ModulationModeType.SixteenBit)
                                 {
-                                    tempNum += 4;
+                                    logicalPortCount += 4;
                                 }
                                 else
                                 {
-                                    tempNum += 1;
+                                    logicalPortCount += 1;
                                 }
                             }
                         }
                     }
                 }
             }
-            return tempNum;
+            return logicalPortCount;
         }
 
         /// <summary>
@@ -1082,11 +1083,11 @@ namespace SCRConversionTool
 
             _oldDisplayList = new List<ILEDDisplayInfo>();
             textBox_fileName.Text = "";
-            tempDviInfo = new GraphicsDVIPortInfo();
+            _loadedDviInfo = new GraphicsDVIPortInfo();
             senderModulationInfoList = new List<SenderModulationInfo>();
             // Success here means the header, DVI and screen blocks passed. The modulation block
             // does not affect it.
-            var isImportSuccess = LoadDviScreenInfo(fileDialog.FileName, ref _oldDisplayList, ref tempDviInfo, ref senderModulationInfoList);
+            var isImportSuccess = LoadDviScreenInfo(fileDialog.FileName, ref _oldDisplayList, ref _loadedDviInfo, ref senderModulationInfoList);
             if (isImportSuccess == false)
             {
                 msg = "Load failure！";
@@ -1154,16 +1155,16 @@ namespace SCRConversionTool
             _ledDisplayCaculator.GetSenderAllRegionInfo(_oldDisplayList, out dviRegionList, out senderDviList, out portRegionList, out scanBoardRegionInfoList);
 
             //任意分配
-            bool bUSingDistrubutor = SetSenderDistributePortSeting(senderModulationInfoList);
-            var portRegionList2 = new List<Nova.LCT.GigabitSystem.Common.SenderPortRegionInfo>();
-            List<int> senderToPort = null;
+            bool bUsingDistributor = SetSenderDistributePortSeting(senderModulationInfoList);
+            var physicalPortRegionList = new List<Nova.LCT.GigabitSystem.Common.SenderPortRegionInfo>();
+            List<int> senderIndexList = null;
             // With a distributor, port regions of one sender whose logical ports share a physical
             // port are merged into their bounding box, and their scan-board counts are summed.
             // Example: (0,0,128x64) and (128,0,128x64) become (0,0,256x64).
-            if (bUSingDistrubutor)
+            if (bUsingDistributor)
             {
-                List<int> portNum = new List<int>();
-                senderToPort = new List<int>();
+                List<int> physicalPortList = new List<int>();
+                senderIndexList = new List<int>();
                 for (int i = 0; i < portRegionList.Count; i++)
                 {
                     var portRegionInfo = portRegionList[i];
@@ -1173,33 +1174,33 @@ namespace SCRConversionTool
                     GetSenderCardPortNumber(senderModulationInfoList, portRegionInfo.SenderIndex,
                         portRegionInfo.PortIndex, ref newPort);
 
-                    if (!portNum.Contains(newPort))
+                    if (!physicalPortList.Contains(newPort))
                     {
-                        portNum.Add(newPort);
+                        physicalPortList.Add(newPort);
                     }
-                    if (!senderToPort.Contains(portRegionInfo.SenderIndex))
+                    if (!senderIndexList.Contains(portRegionInfo.SenderIndex))
                     {
-                        senderToPort.Add(portRegionInfo.SenderIndex);
+                        senderIndexList.Add(portRegionInfo.SenderIndex);
                     }
                 }
 
-                for (int j = 0; j < senderToPort.Count; j++)
+                for (int j = 0; j < senderIndexList.Count; j++)
                 {
-                    for (int k = 0; k < portNum.Count; k++)
+                    for (int k = 0; k < physicalPortList.Count; k++)
                     {
                         ushort startX = 0;
                         ushort startY = 0;
                         ushort endX = 0;
                         ushort endY = 0;
                         bool isFirst = false;
-                        int loadboardNum = 0;
+                        int loadScanBoardCount = 0;
                         for (int i = 0; i < portRegionList.Count; i++)
                         {
                             var portRegionInfo = portRegionList[i];
                             int newPort = 0;
                             GetSenderCardPortNumber(senderModulationInfoList, portRegionInfo.SenderIndex,
                                 portRegionInfo.PortIndex, ref newPort);
-                            if (newPort == portNum[k] && senderToPort[j] == portRegionInfo.SenderIndex)
+                            if (newPort == physicalPortList[k] && senderIndexList[j] == portRegionInfo.SenderIndex)
                             {
                                 if (!isFirst)
                                 {
@@ -1218,19 +1219,19 @@ namespace SCRConversionTool
                                     endX = Math.Max(endX, Convert.ToUInt16(portRegionInfo.X + portRegionInfo.Width));
                                     endY = Math.Max(endY, Convert.ToUInt16(portRegionInfo.Y + portRegionInfo.Height));
                                 }
-                                loadboardNum += portRegionInfo.LoadScanBoardCount;
+                                loadScanBoardCount += portRegionInfo.LoadScanBoardCount;
                             }
                         }
-                        var temppPortInfo = new SenderPortRegionInfo();
-                        temppPortInfo.SenderIndex = (byte) (senderToPort[j]);
-                        temppPortInfo.PortIndex = (byte) (portNum[k]);
-                        temppPortInfo.X = startX;
-                        temppPortInfo.Y = startY;
-                        temppPortInfo.Width = Convert.ToUInt16(endX - startX);
-                        temppPortInfo.Height = Convert.ToUInt16(endY - startY);
+                        var mergedPortInfo = new SenderPortRegionInfo();
+                        mergedPortInfo.SenderIndex = (byte) (senderIndexList[j]);
+                        mergedPortInfo.PortIndex = (byte) (physicalPortList[k]);
+                        mergedPortInfo.X = startX;
+                        mergedPortInfo.Y = startY;
+                        mergedPortInfo.Width = Convert.ToUInt16(endX - startX);
+                        mergedPortInfo.Height = Convert.ToUInt16(endY - startY);
                         // The summed count is stored as a byte, so it must stay at or below 255.
-                        temppPortInfo.LoadScanBoardCount = (byte) loadboardNum;
-                        portRegionList2.Add(temppPortInfo);
+                        mergedPortInfo.LoadScanBoardCount = (byte) loadScanBoardCount;
+                        physicalPortRegionList.Add(mergedPortInfo);
                     }
                 }
             }
@@ -1238,14 +1239,14 @@ namespace SCRConversionTool
             {
                 // Without a distributor the calculator's port regions are used as they are. Both
                 // names refer to the same list.
-                portRegionList2 = portRegionList;
-                senderToPort = new List<int>();
-                for (int i = 0; i < portRegionList2.Count; i++)
+                physicalPortRegionList = portRegionList;
+                senderIndexList = new List<int>();
+                for (int i = 0; i < physicalPortRegionList.Count; i++)
                 {
-                    var portRegionInfo = portRegionList2[i];
-                    if (!senderToPort.Contains(portRegionInfo.SenderIndex))
+                    var portRegionInfo = physicalPortRegionList[i];
+                    if (!senderIndexList.Contains(portRegionInfo.SenderIndex))
                     {
-                        senderToPort.Add(portRegionInfo.SenderIndex);
+                        senderIndexList.Add(portRegionInfo.SenderIndex);
                     }
                 }
             }
@@ -1307,29 +1308,29 @@ namespace SCRConversionTool
 
             }
             //创建端口映射关系完成时
-            for (int i = 0; i < portRegionList2.Count; i++)
+            for (int i = 0; i < physicalPortRegionList.Count; i++)
             {
                 var packageRequestWriteData = TGProtocolParser.SetPortOffsetX(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortOffsetX",
-                    false, portRegionList2[i].PortIndex, portRegionList2[i].X, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortOffsetX",
+                    false, physicalPortRegionList[i].PortIndex, physicalPortRegionList[i].X, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
 
                 packageRequestWriteData = TGProtocolParser.SetPortOffsetY(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortOffsetY",
-                    false, portRegionList2[i].PortIndex, portRegionList2[i].Y, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortOffsetY",
+                    false, physicalPortRegionList[i].PortIndex, physicalPortRegionList[i].Y, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
 
                 packageRequestWriteData = TGProtocolParser.SetPortWidth(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortWidth",
-                    false, portRegionList2[i].PortIndex, portRegionList2[i].Width, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortWidth",
+                    false, physicalPortRegionList[i].PortIndex, physicalPortRegionList[i].Width, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
 
                 packageRequestWriteData = TGProtocolParser.SetPortHeight(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortHeight",
-                    false, portRegionList2[i].PortIndex, portRegionList2[i].Height, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortHeight",
+                    false, physicalPortRegionList[i].PortIndex, physicalPortRegionList[i].Height, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
                 //任意分带载设置
-                if (bUSingDistrubutor)
+                if (bUsingDistributor)
                 {
                     for (int j = 0; j < portRegionList.Count; j++)
                     {
@@ -1342,15 +1343,15 @@ namespace SCRConversionTool
 
                         // Only regions whose logical port maps onto this merged port of the same
                         // sender get a per-sub-port scan-board count.
-                        if ((newPort == portRegionList2[i].PortIndex) &&
-                            (portRegionList2[i].SenderIndex == portRegionList[j].SenderIndex))
+                        if ((newPort == physicalPortRegionList[i].PortIndex) &&
+                            (physicalPortRegionList[i].SenderIndex == portRegionList[j].SenderIndex))
                         {
                             int portState = 8;
-                            portState = GetPortStateNumber(senderModulationInfoList, portRegionList2, i, portState);
+                            portState = GetPortStateNumber(senderModulationInfoList, physicalPortRegionList, i, portState);
                             // The sub-port number is the logical port's offset within its physical
                             // port, wrapped by that port's width. Example: logical 7 on a
                             // transparent port that starts at 5 gives (7 - 5) % 8 = 2.
-                            packageRequestWriteData = TGProtocolParser.SetDistributeNumberOfCardOrScanBoardInPort(_selectedPortName, portRegionList2[i].SenderIndex, portRegionList2[i].PortIndex, 0x0000,
+                            packageRequestWriteData = TGProtocolParser.SetDistributeNumberOfCardOrScanBoardInPort(_selectedPortName, physicalPortRegionList[i].SenderIndex, physicalPortRegionList[i].PortIndex, 0x0000,
                                 CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetNumberOfCardOrScanBoardInPort",
                                 false, (portRegionList[j].PortIndex - dataPort) % portState, CardType.ScanBoard, portRegionList[j].LoadScanBoardCount, null, null);
                             SendRequestWritePack(packageRequestWriteData, 10);  
@@ -1360,22 +1361,22 @@ namespace SCRConversionTool
 
                 // The whole-port scan-board count is recorded after any per-sub-port counts for
                 // that port.
-                packageRequestWriteData = TGProtocolParser.SetNumberOfCardOrScanBoardInPort(_selectedPortName, portRegionList2[i].SenderIndex,
+                packageRequestWriteData = TGProtocolParser.SetNumberOfCardOrScanBoardInPort(_selectedPortName, physicalPortRegionList[i].SenderIndex,
                     CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetNumberOfCardOrScanBoardInPort",
-                    false, portRegionList2[i].PortIndex, CardType.ScanBoard, portRegionList2[i].LoadScanBoardCount,
+                    false, physicalPortRegionList[i].PortIndex, CardType.ScanBoard, physicalPortRegionList[i].LoadScanBoardCount,
                     null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
 
                 // The port-enable record carries a single zero byte.
-                var portEanble = new byte[1];
+                var portEnable = new byte[1];
                 packageRequestWriteData = TGProtocolParser.SetPortEnable(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,
-                    "SetMasterOrSlave", false, portRegionList2[i].PortIndex, portEanble, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,
+                    "SetMasterOrSlave", false, physicalPortRegionList[i].PortIndex, portEnable, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
             }
             //设置端口输出模式完成 
             {
-                for (int i = 0; i < portRegionList2.Count; i++)
+                for (int i = 0; i < physicalPortRegionList.Count; i++)
                 {
                     //计算出所有的端口的带载范围内的扫描板XY列表
                     var xyList = scanBoardRegionInfoList.FindAll(info =>
@@ -1385,8 +1386,8 @@ namespace SCRConversionTool
                         int newPort = info.PortIndex;
                         GetSenderCardPortNumber(senderModulationInfoList, info.SenderIndex,
                             info.PortIndex, ref newPort);
-                        return ((info.SenderIndex == portRegionList2[i].SenderIndex) &&
-                                (newPort == portRegionList2[i].PortIndex));
+                        return ((info.SenderIndex == physicalPortRegionList[i].SenderIndex) &&
+                                (newPort == physicalPortRegionList[i].PortIndex));
                     });
                     //按XY的顺序进行排序
                     xyList.Sort();
@@ -1397,11 +1398,11 @@ namespace SCRConversionTool
                     for (int j = 0; j < MaxValue.MAX_PORT_LOADED_COUNT; j++)
                     {
                         //防止数据溢出组装数据
-                        var temp = j % len;
+                        var boardIndex = j % len;
                         // The table always holds MAX_PORT_LOADED_COUNT points, and the port's
                         // boards repeat in sorted order to fill it. Example: boards A, B, C give
                         // A, B, C, A, B, C and so on.
-                        xyShortList.Add(new Point((int)xyList[temp].XInPort, (int)xyList[temp].YInPort));
+                        xyShortList.Add(new Point((int)xyList[boardIndex].XInPort, (int)xyList[boardIndex].YInPort));
                     }
                     var xyData = new byte[xyShortList.Count * 4];
                     //一个点4个字节
@@ -1414,8 +1415,8 @@ namespace SCRConversionTool
                         xyData[j * 4 + 2] = (byte)(xyShortList[j].Y & 0xff);
                         xyData[j * 4 + 3] = (byte)((xyShortList[j].Y >> 8) & 0xff);
                     }
-                    var packageRequestWriteData = TGProtocolParser.SetEthernetPortScannerXYData(_selectedPortName, portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT,
-                        "", false, portRegionList2[i].PortIndex,
+                    var packageRequestWriteData = TGProtocolParser.SetEthernetPortScannerXYData(_selectedPortName, physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT,
+                        "", false, physicalPortRegionList[i].PortIndex,
                         xyData, null, null);
                     SendRequestWritePack(packageRequestWriteData, 10);
                 }
@@ -1426,28 +1427,27 @@ namespace SCRConversionTool
                 //识别算法中数据无更改。数据在识别中更改，这里判断是否进行了illumination 增益
                 for (int i = 0; i < _oldDisplayList.Count; i++)
                 {
-                    bool temp = false;
-                    byte Temp = 0;
-                    var simpleScreenInfo = _oldDisplayList[i];
+                    bool isZoomed = false;
+                    byte scaleInfo = 0;
+                    var ledDisplayInfo = _oldDisplayList[i];
                     // Bit value 16 marks a non-Dot X zoom and 64 a non-Dot Y zoom, and 5 is added
                     // when either is set. Example: X only gives 21 (0x15), and both give 85
                     // (0x55). The value goes to every port of the screen, addressed to the
                     // scan-board broadcast address.
-                    if (simpleScreenInfo.ScrAdjustParams.ScreenXZoomType != ZoomType.Dot)
+                    if (ledDisplayInfo.ScrAdjustParams.ScreenXZoomType != ZoomType.Dot)
                     {
-                        temp = true;
-                        Temp |= 16;
+                        isZoomed = true;
+                        scaleInfo |= 16;
                     }
-                    if (simpleScreenInfo.ScrAdjustParams.ScreenYZoomType != ZoomType.Dot)
+                    if (ledDisplayInfo.ScrAdjustParams.ScreenYZoomType != ZoomType.Dot)
                     {
-                        temp = true;
-                        Temp |= 64;
+                        isZoomed = true;
+                        scaleInfo |= 64;
                     }
-                    if (temp)
+                    if (isZoomed)
                     {
-                        Temp |= 5;
+                        scaleInfo |= 5;
                     }
-                    var ledDisplayInfo = _oldDisplayList[i];
                     List<ScreenPortAddrInfo> screenPortAddrInfoList;
                     ledDisplayInfo.GetScreenPortAddrInfo(out screenPortAddrInfoList);
                     for (int j = 0; j < screenPortAddrInfoList.Count; j++)
@@ -1456,7 +1456,7 @@ namespace SCRConversionTool
                         var packageRequestWriteData = TGProtocolParser.SetScaleInfo(_selectedPortName,
                             screenPortAddrInfo.SenderIndex, screenPortAddrInfo.PortIndex,
                             SystemAddress.SCANBOARD_BROADCAST_ADDRESS, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,
-                            "", false, Temp, null, null);
+                            "", false, scaleInfo, null, null);
                         SendRequestWritePack(packageRequestWriteData, 10);
                     }
                 }
@@ -1657,15 +1657,15 @@ namespace SCRConversionTool
             _ledDisplayCaculator.GetSenderAllRegionInfo(_oldDisplayList, out dviRegionList, out senderDviList, out portRegionList, out scanBoardRegionInfoList);
 
             //任意分配
-            bool bUSingDistrubutor = SetSenderDistributePortSeting(senderModulationInfoList);
-            var portRegionList2 = new List<Nova.LCT.GigabitSystem.Common.SenderPortRegionInfo>();
-            List<int> senderToPort = null;
+            bool bUsingDistributor = SetSenderDistributePortSeting(senderModulationInfoList);
+            var physicalPortRegionList = new List<Nova.LCT.GigabitSystem.Common.SenderPortRegionInfo>();
+            List<int> senderIndexList = null;
             // With a distributor, regions of one sender that share a physical port are merged into
             // their bounding box, and their counts are summed, as in button1_Click.
-            if (bUSingDistrubutor)
+            if (bUsingDistributor)
             {
-                List<int> portNum = new List<int>();
-                senderToPort = new List<int>();
+                List<int> physicalPortList = new List<int>();
+                senderIndexList = new List<int>();
                 for (int i = 0; i < portRegionList.Count; i++)
                 {
                     var portRegionInfo = portRegionList[i];
@@ -1675,33 +1675,33 @@ namespace SCRConversionTool
                     GetSenderCardPortNumber(senderModulationInfoList, portRegionInfo.SenderIndex,
                         portRegionInfo.PortIndex, ref newPort);
                     
-                    if (!portNum.Contains(newPort))
+                    if (!physicalPortList.Contains(newPort))
                     {
-                        portNum.Add(newPort);
+                        physicalPortList.Add(newPort);
                     }
-                    if (!senderToPort.Contains(portRegionInfo.SenderIndex))
+                    if (!senderIndexList.Contains(portRegionInfo.SenderIndex))
                     {
-                        senderToPort.Add(portRegionInfo.SenderIndex);
+                        senderIndexList.Add(portRegionInfo.SenderIndex);
                     }
                 }
 
-                for (int j = 0; j < senderToPort.Count; j++)
+                for (int j = 0; j < senderIndexList.Count; j++)
                 {
-                    for (int k = 0; k < portNum.Count; k++)
+                    for (int k = 0; k < physicalPortList.Count; k++)
                     {
                         ushort startX = 0;
                         ushort startY = 0;
                         ushort endX = 0;
                         ushort endY = 0;
                         bool isFirst = false;
-                        int loadboardNum = 0;
+                        int loadScanBoardCount = 0;
                         for (int i = 0; i < portRegionList.Count; i++)
                         {
                             var portRegionInfo = portRegionList[i];
                             int newPort = 0;
                             GetSenderCardPortNumber(senderModulationInfoList, portRegionInfo.SenderIndex,
                                 portRegionInfo.PortIndex, ref newPort);
-                            if (newPort == portNum[k] && senderToPort[j] == portRegionInfo.SenderIndex)
+                            if (newPort == physicalPortList[k] && senderIndexList[j] == portRegionInfo.SenderIndex)
                             {
                                 if (!isFirst)
                                 {
@@ -1720,32 +1720,32 @@ namespace SCRConversionTool
                                     endX = Math.Max(endX, Convert.ToUInt16(portRegionInfo.X + portRegionInfo.Width));
                                     endY = Math.Max(endY, Convert.ToUInt16(portRegionInfo.Y + portRegionInfo.Height));
                                 }
-                                loadboardNum += portRegionInfo.LoadScanBoardCount;
+                                loadScanBoardCount += portRegionInfo.LoadScanBoardCount;
                             }
                         }
-                        var temppPortInfo = new SenderPortRegionInfo();
-                        temppPortInfo.SenderIndex = (byte) (senderToPort[j]);
-                        temppPortInfo.PortIndex = (byte) (portNum[k]);
-                        temppPortInfo.X = startX;
-                        temppPortInfo.Y = startY;
-                        temppPortInfo.Width = Convert.ToUInt16(endX - startX);
-                        temppPortInfo.Height = Convert.ToUInt16(endY - startY);
-                        temppPortInfo.LoadScanBoardCount = (byte) loadboardNum;
-                        portRegionList2.Add(temppPortInfo);
+                        var mergedPortInfo = new SenderPortRegionInfo();
+                        mergedPortInfo.SenderIndex = (byte) (senderIndexList[j]);
+                        mergedPortInfo.PortIndex = (byte) (physicalPortList[k]);
+                        mergedPortInfo.X = startX;
+                        mergedPortInfo.Y = startY;
+                        mergedPortInfo.Width = Convert.ToUInt16(endX - startX);
+                        mergedPortInfo.Height = Convert.ToUInt16(endY - startY);
+                        mergedPortInfo.LoadScanBoardCount = (byte) loadScanBoardCount;
+                        physicalPortRegionList.Add(mergedPortInfo);
                     }
                 }
             }
             else
             {
                 // Without a distributor both names refer to the calculator's own list.
-                portRegionList2 = portRegionList;
-                senderToPort = new List<int>();
-                for (int i = 0; i < portRegionList2.Count; i++)
+                physicalPortRegionList = portRegionList;
+                senderIndexList = new List<int>();
+                for (int i = 0; i < physicalPortRegionList.Count; i++)
                 {
-                    var portRegionInfo = portRegionList2[i];
-                    if (!senderToPort.Contains(portRegionInfo.SenderIndex))
+                    var portRegionInfo = physicalPortRegionList[i];
+                    if (!senderIndexList.Contains(portRegionInfo.SenderIndex))
                     {
-                        senderToPort.Add(portRegionInfo.SenderIndex);
+                        senderIndexList.Add(portRegionInfo.SenderIndex);
                     }
                 }
             }
@@ -1808,29 +1808,29 @@ namespace SCRConversionTool
 
             }
             //创建端口映射关系完成时
-            for (int i = 0; i < portRegionList2.Count; i++)
+            for (int i = 0; i < physicalPortRegionList.Count; i++)
             {
                 var packageRequestWriteData = TGProtocolParser.SetPortOffsetX(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortOffsetX",
-                    false, portRegionList2[i].PortIndex, portRegionList2[i].X, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortOffsetX",
+                    false, physicalPortRegionList[i].PortIndex, physicalPortRegionList[i].X, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
 
                 packageRequestWriteData = TGProtocolParser.SetPortOffsetY(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortOffsetY",
-                    false, portRegionList2[i].PortIndex, portRegionList2[i].Y, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortOffsetY",
+                    false, physicalPortRegionList[i].PortIndex, physicalPortRegionList[i].Y, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
 
                 packageRequestWriteData = TGProtocolParser.SetPortWidth(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortWidth",
-                    false, portRegionList2[i].PortIndex, portRegionList2[i].Width, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortWidth",
+                    false, physicalPortRegionList[i].PortIndex, physicalPortRegionList[i].Width, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
 
                 packageRequestWriteData = TGProtocolParser.SetPortHeight(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortHeight",
-                    false, portRegionList2[i].PortIndex, portRegionList2[i].Height, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetPortHeight",
+                    false, physicalPortRegionList[i].PortIndex, physicalPortRegionList[i].Height, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
 
-                if (bUSingDistrubutor)
+                if (bUsingDistributor)
                 {
                     for (int j = 0; j < portRegionList.Count; j++)
                     {
@@ -1841,14 +1841,14 @@ namespace SCRConversionTool
                         var dataPort = GetSendDataPort(senderModulationInfoList,
                             portRegionList[j].SenderIndex, newPort);
 
-                        if ((newPort == portRegionList2[i].PortIndex) &&
-                            (portRegionList2[i].SenderIndex == portRegionList[j].SenderIndex))
+                        if ((newPort == physicalPortRegionList[i].PortIndex) &&
+                            (physicalPortRegionList[i].SenderIndex == portRegionList[j].SenderIndex))
                         {
                             int portState = 8;
-                            portState = GetPortStateNumber(senderModulationInfoList, portRegionList2, i, portState);
+                            portState = GetPortStateNumber(senderModulationInfoList, physicalPortRegionList, i, portState);
                             // The sub-port number is the logical port's offset within its physical
                             // port, wrapped by that port's width.
-                            packageRequestWriteData = TGProtocolParser.SetDistributeNumberOfCardOrScanBoardInPort(_selectedPortName, portRegionList2[i].SenderIndex, portRegionList2[i].PortIndex, 0x0000,
+                            packageRequestWriteData = TGProtocolParser.SetDistributeNumberOfCardOrScanBoardInPort(_selectedPortName, physicalPortRegionList[i].SenderIndex, physicalPortRegionList[i].PortIndex, 0x0000,
                                 CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetNumberOfCardOrScanBoardInPort",
                                 false, (portRegionList[j].PortIndex - dataPort) % portState, CardType.ScanBoard, portRegionList[j].LoadScanBoardCount, null, null);
                             SendRequestWritePack(packageRequestWriteData, 10);  
@@ -1856,21 +1856,21 @@ namespace SCRConversionTool
                     }
                 }
 
-                packageRequestWriteData = TGProtocolParser.SetNumberOfCardOrScanBoardInPort(_selectedPortName, portRegionList2[i].SenderIndex,
+                packageRequestWriteData = TGProtocolParser.SetNumberOfCardOrScanBoardInPort(_selectedPortName, physicalPortRegionList[i].SenderIndex,
                     CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, "SetNumberOfCardOrScanBoardInPort",
-                    false, portRegionList2[i].PortIndex, CardType.ScanBoard, portRegionList2[i].LoadScanBoardCount,
+                    false, physicalPortRegionList[i].PortIndex, CardType.ScanBoard, physicalPortRegionList[i].LoadScanBoardCount,
                     null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
 
-                var portEanble = new byte[1];
+                var portEnable = new byte[1];
                 packageRequestWriteData = TGProtocolParser.SetPortEnable(_selectedPortName,
-                    portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,
-                    "SetMasterOrSlave", false, portRegionList2[i].PortIndex, portEanble, null, null);
+                    physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,
+                    "SetMasterOrSlave", false, physicalPortRegionList[i].PortIndex, portEnable, null, null);
                 SendRequestWritePack(packageRequestWriteData, 10);
             }
             //设置端口输出模式完成   
             {
-                for (int i = 0; i < portRegionList2.Count; i++)
+                for (int i = 0; i < physicalPortRegionList.Count; i++)
                 {
                     //计算出所有的端口的带载范围内的扫描板XY列表
                     var xyList = scanBoardRegionInfoList.FindAll(info =>
@@ -1880,8 +1880,8 @@ namespace SCRConversionTool
                         int newPort = info.PortIndex;
                         GetSenderCardPortNumber(senderModulationInfoList, info.SenderIndex,
                             info.PortIndex, ref newPort);
-                        return ((info.SenderIndex == portRegionList2[i].SenderIndex) &&
-                                (newPort == portRegionList2[i].PortIndex));
+                        return ((info.SenderIndex == physicalPortRegionList[i].SenderIndex) &&
+                                (newPort == physicalPortRegionList[i].PortIndex));
                     });
                     //按XY的顺序进行排序
                     xyList.Sort();
@@ -1892,10 +1892,10 @@ namespace SCRConversionTool
                     for (int j = 0; j < MaxValue.MAX_PORT_LOADED_COUNT; j++)
                     {
                         //防止数据溢出组装数据
-                        var temp = j % len;
+                        var boardIndex = j % len;
                         // The table always holds MAX_PORT_LOADED_COUNT points, repeating the
                         // sorted boards to fill it.
-                        xyShortList.Add(new Point((int)xyList[temp].XInPort, (int)xyList[temp].YInPort));
+                        xyShortList.Add(new Point((int)xyList[boardIndex].XInPort, (int)xyList[boardIndex].YInPort));
                     }
                     var xyData = new byte[xyShortList.Count * 4];
                     //一个点4个字节
@@ -1906,8 +1906,8 @@ namespace SCRConversionTool
                         xyData[j * 4 + 2] = (byte)(xyShortList[j].Y & 0xff);
                         xyData[j * 4 + 3] = (byte)((xyShortList[j].Y >> 8) & 0xff);
                     }
-                    var packageRequestWriteData = TGProtocolParser.SetEthernetPortScannerXYData(_selectedPortName, portRegionList2[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT,
-                        "", false, portRegionList2[i].PortIndex,
+                    var packageRequestWriteData = TGProtocolParser.SetEthernetPortScannerXYData(_selectedPortName, physicalPortRegionList[i].SenderIndex, CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT,
+                        "", false, physicalPortRegionList[i].PortIndex,
                         xyData, null, null);
                     SendRequestWritePack(packageRequestWriteData, 10);
                 }
@@ -1917,26 +1917,25 @@ namespace SCRConversionTool
                 //识别算法中数据无更改。数据在识别中更改，这里判断是否进行了illumination 增益
                 for (int i = 0; i < _oldDisplayList.Count; i++)
                 {
-                    bool temp = false;
-                    byte Temp = 0;
-                    var simpleScreenInfo = _oldDisplayList[i];
+                    bool isZoomed = false;
+                    byte scaleInfo = 0;
+                    var ledDisplayInfo = _oldDisplayList[i];
                     // Bit value 16 marks a non-Dot X zoom and 64 a non-Dot Y zoom, and 5 is added
                     // when either is set.
-                    if (simpleScreenInfo.ScrAdjustParams.ScreenXZoomType != ZoomType.Dot)
+                    if (ledDisplayInfo.ScrAdjustParams.ScreenXZoomType != ZoomType.Dot)
                     {
-                        temp = true;
-                        Temp |= 16;
+                        isZoomed = true;
+                        scaleInfo |= 16;
                     }
-                    if (simpleScreenInfo.ScrAdjustParams.ScreenYZoomType != ZoomType.Dot)
+                    if (ledDisplayInfo.ScrAdjustParams.ScreenYZoomType != ZoomType.Dot)
                     {
-                        temp = true;
-                        Temp |= 64;
+                        isZoomed = true;
+                        scaleInfo |= 64;
                     }
-                    if (temp)
+                    if (isZoomed)
                     {
-                        Temp |= 5;
+                        scaleInfo |= 5;
                     }
-                    var ledDisplayInfo = _oldDisplayList[i];
                     List<ScreenPortAddrInfo> screenPortAddrInfoList;
                     ledDisplayInfo.GetScreenPortAddrInfo(out screenPortAddrInfoList);
                     for (int j = 0; j < screenPortAddrInfoList.Count; j++)
@@ -1945,7 +1944,7 @@ namespace SCRConversionTool
                         var packageRequestWriteData = TGProtocolParser.SetScaleInfo(_selectedPortName,
                             screenPortAddrInfo.SenderIndex, screenPortAddrInfo.PortIndex,
                             SystemAddress.SCANBOARD_BROADCAST_ADDRESS, CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,
-                            "", false, Temp, null, null);
+                            "", false, scaleInfo, null, null);
                         SendRequestWritePack(packageRequestWriteData, 10);
                     }
                 }
@@ -1960,12 +1959,12 @@ namespace SCRConversionTool
 
             //重新写入周期模式
             senderModulationInfoList = new List<SenderModulationInfo>();
-            byte[] tempData;
+            byte[] modulationData;
             // The list was just emptied, so the block written to the software space is a 256-byte
             // header with sender count 0.
-            SenderModulationInfoToArray(senderModulationInfoList, out tempData);
-            var packagesmieWrite = TGProtocolParser.SetSender_SoftwareSpace(_selectedPortName, 0, CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, "SaveModulationWholeInfo", false, SoftwareSpaceBaseAddress.MODULATION_BASE_ADDRESS, tempData.Length, tempData, null, null);
-            SendRequestWritePack(packagesmieWrite, 0);
+            SenderModulationInfoToArray(senderModulationInfoList, out modulationData);
+            var modulationWriteData = TGProtocolParser.SetSender_SoftwareSpace(_selectedPortName, 0, CommandTimeOut.SENDER_SIMPLYFILE_TIMEOUT, "SaveModulationWholeInfo", false, SoftwareSpaceBaseAddress.MODULATION_BASE_ADDRESS, modulationData.Length, modulationData, null, null);
+            SendRequestWritePack(modulationWriteData, 0);
 
             // The screen config flag bytes 0x55 and 0 are recorded before the screen data packets.
             var packageWriteData = TGProtocolParser.SetSender_ScreenConfigFlagSpace(_selectedPortName,0,CommandTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT,"",false,new byte[] { (byte)0x55, 0 }, null, null);
