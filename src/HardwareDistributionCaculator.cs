@@ -369,11 +369,11 @@ namespace SCRConversionTool
                     for (int i = 0; i < firstscanBdRegionList.Count; i++)
                     {
                         //中间变量 主要是深拷贝
-                        ScanBoardRegionInfo tempScanReion = ((ScanBoardRegionInfo)firstscanBdRegionList[i].Clone());
+                        ScanBoardRegionInfo zoomedScanRegion = ((ScanBoardRegionInfo)firstscanBdRegionList[i].Clone());
                         Point scanPoint = simpleLed.GetScreenPosition();  //缩放中心点
                         ZoomScanBoard(scanPoint, simpleLed.ScrAdjustParams.ScreenXZoomType, simpleLed.ScrAdjustParams.ScreenYZoomType,
-                            simpleLed.ScrAdjustParams.ScreenXScale, simpleLed.ScrAdjustParams.ScreenYScale, ref tempScanReion);
-                        scanBdRegionList.Add(tempScanReion);
+                            simpleLed.ScrAdjustParams.ScreenXScale, simpleLed.ScrAdjustParams.ScreenYScale, ref zoomedScanRegion);
+                        scanBdRegionList.Add(zoomedScanRegion);
                     }
                     // The per-screen entry stores the unzoomed list, not the zoomed copies.
                     groupScreenSbRegionDict.Add(screenCounter, firstscanBdRegionList);
@@ -391,19 +391,19 @@ namespace SCRConversionTool
                         for (int rowsCounter = 0; rowsCounter < standardLed.ScanBoardRows; rowsCounter++)
                         {
                             //中间变量 主要是深拷贝
-                            ScanBoardRegionInfo tempScanReion = ((ScanBoardRegionInfo)standardLed[colsCounter, rowsCounter].Clone());
+                            ScanBoardRegionInfo zoomedScanRegion = ((ScanBoardRegionInfo)standardLed[colsCounter, rowsCounter].Clone());
                             Point scanPoint = standardLed.GetScreenPosition();  //缩放中心点
                             ZoomScanBoard(scanPoint, standardLed.ScrAdjustParams.ScreenXZoomType, standardLed.ScrAdjustParams.ScreenYZoomType,
-                                standardLed.ScrAdjustParams.ScreenXScale, standardLed.ScrAdjustParams.ScreenYScale, ref tempScanReion);
-                            ScanBoardRegionInfo scanBrTempInfo = standardLed[colsCounter, rowsCounter];
+                                standardLed.ScrAdjustParams.ScreenXScale, standardLed.ScrAdjustParams.ScreenYScale, ref zoomedScanRegion);
+                            ScanBoardRegionInfo scanRegion = standardLed[colsCounter, rowsCounter];
                             // Boards with sender index 255 or a default region are left out of
                             // both lists.
-                            if (tempScanReion.SenderIndex == byte.MaxValue || CustomTransform.IsDefaultScanRegion(tempScanReion))
+                            if (zoomedScanRegion.SenderIndex == byte.MaxValue || CustomTransform.IsDefaultScanRegion(zoomedScanRegion))
                             {
                                 continue;
                             }
-                            scanBdRegionList.Add(tempScanReion);
-                            firstscanBdRegionList.Add(scanBrTempInfo);
+                            scanBdRegionList.Add(zoomedScanRegion);
+                            firstscanBdRegionList.Add(scanRegion);
                         }
                     }
                     groupScreenSbRegionDict.Add(screenCounter, firstscanBdRegionList);
@@ -415,11 +415,11 @@ namespace SCRConversionTool
                     for (int i = 0; i < complexLed.ScanBoardRegionInfoList.Count; i++)
                     {
                         //中间变量 主要是深拷贝
-                        ScanBoardRegionInfo tempScanReion = ((ScanBoardRegionInfo)complexLed.ScanBoardRegionInfoList[i].Clone());
+                        ScanBoardRegionInfo zoomedScanRegion = ((ScanBoardRegionInfo)complexLed.ScanBoardRegionInfoList[i].Clone());
                         Point scanPoint = complexLed.GetScreenPosition();  //缩放中心点
                         ZoomScanBoard(scanPoint, complexLed.ScrAdjustParams.ScreenXZoomType, complexLed.ScrAdjustParams.ScreenYZoomType,
-                            complexLed.ScrAdjustParams.ScreenXScale, complexLed.ScrAdjustParams.ScreenYScale, ref tempScanReion);
-                        scanBdRegionList.Add(tempScanReion);
+                            complexLed.ScrAdjustParams.ScreenXScale, complexLed.ScrAdjustParams.ScreenYScale, ref zoomedScanRegion);
+                        scanBdRegionList.Add(zoomedScanRegion);
                     }
                     // The complex screen's own list is stored by reference, so later edits through
                     // either one affect both.
@@ -601,43 +601,43 @@ namespace SCRConversionTool
                 });
                 dviRegionList = realDviRegionList;
                 //计算端口矩形区域
-                Dictionary<byte, List<ScanBoardRegionInfo>> scanBdGroup2;
-                GroupBySenderPortIndex(list, out scanBdGroup2);
+                Dictionary<byte, List<ScanBoardRegionInfo>> portScanBdGroup;
+                GroupBySenderPortIndex(list, out portScanBdGroup);
                 // Reset by the first board of each port, so the values left from the previous port
                 // never leak into the next.
                 ushort xMin = 0; //这里针对的是扫描板的x
                 ushort yMin = 0;
                 ushort xMax = 0;
                 ushort yMax = 0;
-                foreach (List<ScanBoardRegionInfo> list2 in scanBdGroup2.Values)
+                foreach (List<ScanBoardRegionInfo> portBoardList in portScanBdGroup.Values)
                 {
                     byte portIndex = 0;
-                    for (int i = 0; i < list2.Count; i++)
+                    for (int i = 0; i < portBoardList.Count; i++)
                     {
-                        portIndex = list2[i].PortIndex;
+                        portIndex = portBoardList[i].PortIndex;
                         if (i == 0)
                         {
-                            xMin = list2[i].X;
-                            yMin = list2[i].Y;
-                            xMax = (ushort)(list2[i].X + list2[i].Width);
-                            yMax = (ushort)(list2[i].Y + list2[i].Height);
+                            xMin = portBoardList[i].X;
+                            yMin = portBoardList[i].Y;
+                            xMax = (ushort)(portBoardList[i].X + portBoardList[i].Width);
+                            yMax = (ushort)(portBoardList[i].Y + portBoardList[i].Height);
                         }
                         else
                         {
-                            xMin = Math.Min(xMin, list2[i].X);
-                            yMin = Math.Min(yMin, list2[i].Y);
-                            xMax = Math.Max(xMax, (ushort)(list2[i].X + list2[i].Width));
-                            yMax = Math.Max(yMax, (ushort)(list2[i].Y + list2[i].Height));
+                            xMin = Math.Min(xMin, portBoardList[i].X);
+                            yMin = Math.Min(yMin, portBoardList[i].Y);
+                            xMax = Math.Max(xMax, (ushort)(portBoardList[i].X + portBoardList[i].Width));
+                            yMax = Math.Max(yMax, (ushort)(portBoardList[i].Y + portBoardList[i].Height));
                         }
 
                     }
                     //知道portinx、inx、iny 
-                    for (int i = 0; i < list2.Count; i++)
+                    for (int i = 0; i < portBoardList.Count; i++)
                     {
                         // An offset is measured from the port's bounding box, e.g. boards at X 256
                         // and 384 give XInPort 0 and 128.
-                        list2[i].XInPort = Convert.ToUInt16(list2[i].X - xMin);//从端口位置开始的坐标
-                        list2[i].YInPort = Convert.ToUInt16(list2[i].Y - yMin);
+                        portBoardList[i].XInPort = Convert.ToUInt16(portBoardList[i].X - xMin);//从端口位置开始的坐标
+                        portBoardList[i].YInPort = Convert.ToUInt16(portBoardList[i].Y - yMin);
                     }
                     SenderPortRegionInfo portRegion = new SenderPortRegionInfo();
                     // The port position is relative to the card region's top-left, so both boxes
@@ -649,7 +649,7 @@ namespace SCRConversionTool
                     portRegion.SenderIndex = senderIndex;   //'发送卡标记
                     portRegion.PortIndex = portIndex; // '端口标记
                     // The board count is the group size and is cut to 16 bits.
-                    portRegion.LoadScanBoardCount = (ushort)list2.Count;  // '端口下的箱体数量
+                    portRegion.LoadScanBoardCount = (ushort)portBoardList.Count;  // '端口下的箱体数量
                     portRegionList.Add(portRegion); //将符合规格的端口用端口宽度和端口左牙牙端点集合好
                 }
             }
