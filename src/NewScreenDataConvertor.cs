@@ -364,8 +364,8 @@ namespace SCRConversionTool
                 if (type == LEDDisplyType.FourKTimesTwoK)
                 {
                     VirtualModeType virMode = screen.VirMode;
-                    ushort w = (ushort)screen.ScrX;
-                    ushort h = (ushort)screen.ScrY;
+                    ushort x = (ushort)screen.ScrX;
+                    ushort y = (ushort)screen.ScrY;
                     byte devID = screen.DeviceID;
                     byte portCols = screen.PortCols;
                     byte portRows = screen.PortRows;
@@ -388,7 +388,7 @@ namespace SCRConversionTool
                     }
 
                     var simpleInfo = new SimpleLEDDisplayInfo(pixelCols, pixelRows, scanBoardCols, scanBoardRows,
-                        portCols, portRows, devID, w, h, virMode, portScanBdInfoList);
+                        portCols, portRows, devID, x, y, virMode, portScanBdInfoList);
 
                     screenDataInEditZoneList.Add(simpleInfo);
                 }
@@ -451,8 +451,6 @@ namespace SCRConversionTool
                         var scan = new ScanBoardRegionInfo();
                         scan.SenderIndex = (byte)device.DevID;
                         scan.PortIndex = (byte)device.NetPort;
-                        // This branch casts ConnectID straight to ushort, so values above 255 are
-                        // kept here.
                         scan.ConnectIndex = (ushort)device.ConnectID;
                         scan.X = (ushort)device.XPos;
                         scan.Y = (ushort)device.YPos;
